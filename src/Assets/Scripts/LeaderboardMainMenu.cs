@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts
+{
+    public class LeaderboardMainMenu : MonoBehaviour
+    {
+        [SerializeField] private Text _score;
+
+        private void Awake()
+        {
+            // Id -1 stands for the local player in leaderboards.
+            _score.text = LeaderboardController.Instance.Total.GetScore(-1).ToString();
+        }
+
+        public void Close()
+        {
+            // Sets this object active, so it does not hide the menu.
+            gameObject.SetActive(true);
+        }
+    }
+}
