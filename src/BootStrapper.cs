@@ -1,6 +1,8 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
+using Assets.Modules.CrossPromo;
+using Assets.Modules.Logging;
 
 
 
@@ -13,6 +15,8 @@ public class BootStrapper : MonoBehaviour
         // refresh instead.
         Application.targetFrameRate = 60;
         QualitySettings.vSyncCount = 1;
+        BzLogger.Instance.Initialize();
+        CrossPromoManager.Instance.Init("android", Application.productName);
     }
 
     private void OnGUI()

@@ -15,8 +15,7 @@ namespace Assets.Scripts
 
         public void Close()
         {
-            // Sets this object active, so it does not hide the menu.
-            gameObject.SetActive(true);
+            gameObject.SetActive(false);
         }
     }
 }

@@ -327,12 +327,12 @@ namespace Assets.__Hole
 
         public void RemoveBuildingCapture(IHolableObjectCapture holableObject)
         {
-            _buildingCaptures.Add(holableObject);
+            _buildingCaptures.Remove(holableObject);
         }
 
         public void AddBuildingCapture(IHolableObjectCapture holableObject)
         {
-            _buildingCaptures.Remove(holableObject);
+            _buildingCaptures.Add(holableObject);
         }
 
         public void MoveBy(Vector3 diff)

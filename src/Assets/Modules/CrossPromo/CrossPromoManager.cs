@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Modules.Config;
 using Assets.Modules.Server;
 using Assets.Scripts;
 using UnityEngine;
@@ -155,7 +156,8 @@ namespace Assets.Modules.CrossPromo
 
         private string GetIndexUrl()
         {
-            return "https://promo-host.example/" + _projectName + "/" + _platformName + "/crosspromo/index.json";
+            // The base address comes from eldavel.cfg, so a run can point it at another server.
+            return BzConfig.Instance.GetString("crosspromo_url", "https://promo-host.example/") + _projectName + "/" + _platformName + "/crosspromo/index.json";
         }
 
         /// <summary>

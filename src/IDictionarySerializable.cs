@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface IDictionarySerializable
+{
+    bool Deserialize(Dictionary<string, object> dict);
+}

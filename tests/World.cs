@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Tests share the engine's and the game's static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts each test as a new run of the program starts: a fresh data folder whose settings point
+/// the cross-promotion at this machine, the engine reset, and the project's lazy singletons gone.
+/// </summary>
+public static class World
+{
+    public static string Start(string scene = null, string data = null, float gameTime = 80)
+    {
+        Host.Reset();
+        if (data == null)
+        {
+            data = Directory.CreateTempSubdirectory("game").FullName;
+            File.WriteAllText(Path.Combine(data, "eldavel.cfg"), "{\"crosspromo_url\": \"http://127.0.0.1:9/\"}");
+        }
+        Application.persistentDataPath = data;
+        typeof(PlayerPrefs).GetField("_path", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        foreach (var field in typeof(Hole).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+                     .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                     .Where(f => f.FieldType == f.DeclaringType && !f.IsInitOnly))
+        {
+            field.SetValue(null, null);
+        }
+        UnityEngine.Random.InitState(1);
+        GameParams.GameTime = gameTime;
+        Scenes.Register();
+        if (scene != null)
+        {
+            SceneManager.LoadScene(scene);
+        }
+        return data;
+    }
+
+    public static T Find<T>(string name = null) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
+    }
+
+    public static Hole Player
+    {
+        get { return Find<HoleJoystickMover>().GetComponent<Hole>(); }
+    }
+
+    public static object Get(object target, string field)
+    {
+        for (var type = target.GetType(); ; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (info != null)
+            {
+                return info.GetValue(target);
+            }
+        }
+    }
+}
