@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Assets.__Hole;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -18,6 +20,7 @@ public static class World
     public static string Start(string scene = null, string data = null, float gameTime = 80)
     {
         Host.Reset();
+        Log.Clear();
         if (data == null)
         {
             data = Directory.CreateTempSubdirectory("game").FullName;
@@ -39,6 +42,53 @@ public static class World
             SceneManager.LoadScene(scene);
         }
         return data;
+    }
+
+    public static readonly List<string> Log = new List<string>();
+
+    static World()
+    {
+        Application.logMessageReceived += (condition, stackTrace, type) => Log.Add(condition);
+    }
+
+    /// <summary>
+    /// A round in the Game scene after its first frame, the bots' holes put away unless asked for.
+    /// </summary>
+    public static void Play(float gameTime = 80, bool bots = false)
+    {
+        Start("Game", gameTime: gameTime);
+        Host.Frame();
+        foreach (var hole in UnityEngine.Object.FindObjectsOfType<Hole>().Where(h => h.IsBot && !bots))
+        {
+            hole.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// The parts of each building built from the prefab of that name, bottom part first.
+    /// </summary>
+    public static List<List<HolableObject>> Buildings(string prefab)
+    {
+        return UnityEngine.Object.FindObjectsOfType<HolableObject>().Where(p => p.name == prefab + "Part")
+            .GroupBy(p => p.transform.parent).Select(g => g.OrderBy(p => p.transform.position.y).ToList()).ToList();
+    }
+
+    /// <summary>
+    /// Puts the hole over the part and runs until it has fallen in.
+    /// </summary>
+    public static void Feed(Hole hole, HolableObject part)
+    {
+        hole.transform.position = new Vector3(part.transform.position.x, 0, part.transform.position.z);
+        RunUntil(() => part.IsDestroyed, 3);
+    }
+
+    public static bool RunUntil(Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !condition(); i++)
+        {
+            Host.Frame();
+        }
+        return condition();
     }
 
     public static T Find<T>(string name = null) where T : Component
