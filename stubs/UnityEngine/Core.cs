@@ -68,9 +68,9 @@ namespace UnityEngine
             ((target as GameObject) ?? ((Component)target).gameObject)._keep = true;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
-            return Host.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o._components).OfType<T>().ToArray();
+            return Host.Objects.Where(o => includeInactive || o.activeInHierarchy).SelectMany(o => o._components).OfType<T>().ToArray();
         }
     }
 
