@@ -54,9 +54,9 @@ public static class World
     /// <summary>
     /// A round in the Game scene after its first frame, the bots' holes put away unless asked for.
     /// </summary>
-    public static void Play(float gameTime = 80, bool bots = false)
+    public static void Play(float gameTime = 80, bool bots = false, string data = null)
     {
-        Start("Game", gameTime: gameTime);
+        Start("Game", data, gameTime);
         Host.Frame();
         foreach (var hole in UnityEngine.Object.FindObjectsOfType<Hole>().Where(h => h.IsBot && !bots))
         {
