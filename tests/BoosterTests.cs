@@ -81,7 +81,7 @@ public class BoosterTests
         Assert.False(_player.CanBeEaten);
         var bot = Object.FindObjectsOfType<Hole>(true).First(h => h.IsBot);
         bot.gameObject.SetActive(true);
-        HoleTests.Grow(bot, 4);
+        World.Grow(bot, 4);
         bot.transform.position = _player.transform.position + new Vector3(0.5f, 0, 0);
         Host.Run(0.3f);
         Assert.True(_player.IsAlive);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.__Hole;
 using Assets.Scripts;
 using UnityEngine;
@@ -11,11 +10,6 @@ using Object = UnityEngine.Object;
 
 public class HoleTests
 {
-    public static void Grow(Hole hole, float size)
-    {
-        typeof(Hole).GetMethod("SetSizeInternal", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hole, new object[] { size });
-    }
-
     [Fact]
     public void ABiggerHoleSwallowsASmallerOneWhichCountsDownAndComesBackAtItsStart()
     {
@@ -25,7 +19,7 @@ public class HoleTests
         var deadText = (Text)World.Get(bot, "_deadText");
         var start = bot.transform.position;
         bot.gameObject.SetActive(true);
-        Grow(player, 4);
+        World.Grow(player, 4);
         player.transform.position = new Vector3(3, 0, 3);
         bot.transform.position = new Vector3(3.5f, 0, 3);
 
@@ -97,7 +91,7 @@ public class HoleTests
         World.Play();
         var bot = Object.FindObjectsOfType<Hole>(true).First(h => h.IsBot);
         var background = (Image)World.Get(bot, "_nameBackground");
-        Grow(bot, 4);
+        World.Grow(bot, 4);
         bot.Tick(World.Player.Size);
         Assert.Equal(Mathf.Pow(0.5f, 0.75f), background.rectTransform.localScale.x, 4);
 

@@ -82,6 +82,14 @@ public static class World
         RunUntil(() => part.IsDestroyed, 3);
     }
 
+    /// <summary>
+    /// Sets a hole's size as its growth does.
+    /// </summary>
+    public static void Grow(Hole hole, float size)
+    {
+        typeof(Hole).GetMethod("SetSizeInternal", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hole, new object[] { size });
+    }
+
     public static bool RunUntil(Func<bool> condition, float seconds)
     {
         for (int i = 0; i < seconds * 60 && !condition(); i++)
@@ -93,7 +101,7 @@ public static class World
 
     public static T Find<T>(string name = null) where T : Component
     {
-        return UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
+        return UnityEngine.Object.FindObjectsOfType<T>(true).First(c => name == null || c.name == name);
     }
 
     public static Hole Player

@@ -878,7 +878,7 @@ namespace UnityEngine
                 bool engine = type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((engine || field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly)
+                    if ((engine || field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly)
                     {
                         field.SetValue(copy, Remap(field.GetValue(source), map));
                     }
