@@ -112,8 +112,8 @@ public static class Program
     }
 
     /// <summary>
-    /// What the screen shows: the panels of the canvas and its active texts, and the player's
-    /// hole with its texts.
+    /// What the screen shows: the panels of the canvas and its active texts and pictures, and
+    /// the player's hole with its own.
     /// </summary>
     public static string Screen()
     {
@@ -136,7 +136,12 @@ public static class Program
 
     private static IEnumerable<string> Texts(Transform root)
     {
-        return root.gameObject.GetComponentsInChildren<Text>().Where(t => t.text != string.Empty)
+        var texts = root.gameObject.GetComponentsInChildren<Text>().Where(t => t.text != string.Empty)
             .Select(t => "  " + t.transform.parent.name + "/" + t.name + ": " + t.text);
+        var images = root.gameObject.GetComponentsInChildren<Image>().Where(i => i.sprite != null)
+            .Select(i => "  " + i.transform.parent.name + "/" + i.name + ": " + (i.sprite.name ?? string.Format(
+                "frame at ({0}, {1}) of a {2}x{3} image", i.sprite.rect.x, i.sprite.rect.y, i.sprite.texture.width, i.sprite.texture.height))
+                + (i.fillAmount < 1 ? string.Format(CultureInfo.InvariantCulture, ", filled {0:F2}", i.fillAmount) : string.Empty));
+        return texts.Concat(images);
     }
 }
