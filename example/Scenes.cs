@@ -151,6 +151,7 @@ public static class Scenes
         var arrow = Node("Arrow", hunter.transform, true);
         var nameBackground = Picture("NameBackground", ui);
         Set(hole, "_buildingsData", data);
+        Set(hole, "_scoreManager", root.AddComponent<ScoreManager>());
         Set(hole, "_nicknameText", Label("Nickname", ui));
         Set(hole, "_holeRoot", holeRoot.transform);
         Set(hole, "_trigger", trigger);

@@ -83,12 +83,16 @@ public class ServicesTests
             Assert.Same(view.Item.Sprites[1], image.sprite);
             Program.Click("PlayPromo");
             Assert.Contains("OpenURL https://play.example/" + url + "other.png", World.Log);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+            Host.Run(299);
+            Assert.Single(requests, r => r.EndsWith("index.json"));
+            RunUntil(() => requests.Count(r => r.EndsWith("index.json")) == 2);
 
             World.Play(0.2f, data: data);
             view = World.Find<CrossPromoView>();
             RunUntil(() => view.Item != null);
             Assert.NotNull(view.Item);
-            Assert.Equal(2, requests.Count(r => r.EndsWith("index.json")));
+            Assert.Equal(3, requests.Count(r => r.EndsWith("index.json")));
             Assert.Equal(1, requests.Count(r => r.EndsWith("other.png")));
             server.Stop();
         }
