@@ -144,10 +144,7 @@ namespace UnityEngine
 
     public enum PrimitiveType
     {
-        Sphere,
-        Capsule,
-        Cylinder,
-        Cube
+        Cube = 3
     }
 
     public class Component : Object
@@ -457,7 +454,7 @@ namespace UnityEngine
 
         public static float Range(float min, float max)
         {
-            return min + (float)_random.NextDouble() * (max - min);
+            return min + (float)(_random.Next(0x1000001) / (double)0x1000000) * (max - min);
         }
     }
 

@@ -59,7 +59,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
 
         public Transform transform { get { return collider.transform; } }
     }
@@ -74,9 +73,7 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotation = 112
     }
 
     public class Rigidbody : Component
@@ -135,7 +132,7 @@ namespace UnityEngine
                 }
                 if (near <= far)
                 {
-                    hits.Add(new RaycastHit { collider = collider, distance = near * direction.magnitude });
+                    hits.Add(new RaycastHit { collider = collider });
                 }
             }
             return hits.ToArray();
