@@ -8,7 +8,7 @@ namespace GetSocialSdk.Core
 {
     public class JavaInterfaceProxy : AndroidJavaProxy
     {
-        public JavaInterfaceProxy(string javaInterface) : base(javaInterface)
+        public JavaInterfaceProxy(string javaInterface)
         {
         }
 

@@ -60,10 +60,5 @@ namespace UnityEngine.Purchasing.MiniJSON
         {
             return global::MiniJSON.Json.Deserialize(json);
         }
-
-        public static string Serialize(object obj)
-        {
-            return global::MiniJSON.Json.Serialize(obj);
-        }
     }
 }

@@ -8,7 +8,6 @@ namespace TouchControlsKit
     public static class TCKInput
     {
         private static readonly Dictionary<string, Vector2> _axes = new Dictionary<string, Vector2>();
-        private static readonly Dictionary<string, float> _sensitivities = new Dictionary<string, float>();
 
         public static Vector2 GetAxis(string controllerName)
         {
@@ -22,12 +21,8 @@ namespace TouchControlsKit
 
         public static float GetSensitivity(string controllerName)
         {
-            return _sensitivities.TryGetValue(controllerName, out var sensitivity) ? sensitivity : 1;
-        }
-
-        public static void SetSensitivity(string controllerName, float value)
-        {
-            _sensitivities[controllerName] = value;
+            // The kit's default: the project never changes a sensitivity.
+            return 1;
         }
     }
 }

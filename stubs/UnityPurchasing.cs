@@ -18,13 +18,11 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
-        ProductUnavailable = 2,
         PaymentDeclined = 5
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable
     }
 
     public class ProductDefinition
@@ -108,12 +106,8 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(string productId)
             {
-                var product = _builder._products.FirstOrDefault(p => p.definition.id == productId);
-                if (product == null)
-                {
-                    _listener.OnPurchaseFailed(new Product { definition = new ProductDefinition { id = productId } }, PurchaseFailureReason.ProductUnavailable);
-                }
-                else if (_builder._module.useFakeStoreAlways)
+                var product = _builder._products.First(p => p.definition.id == productId);
+                if (_builder._module.useFakeStoreAlways)
                 {
                     _listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
                 }

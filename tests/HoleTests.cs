@@ -22,6 +22,7 @@ public class HoleTests
         World.Grow(player, 4);
         player.transform.position = new Vector3(3, 0, 3);
         bot.transform.position = new Vector3(3.5f, 0, 3);
+        Scenes.Set(bot, "_scoreFromLastDeath", 8);
 
         Assert.True(World.RunUntil(() => !bot.IsAlive, 0.5f));
         Assert.Equal(10, player.CurrentScore);
@@ -36,6 +37,7 @@ public class HoleTests
         }, 3.5f);
         Assert.Equal(new[] { "4", "3", "2" }, countdown.Take(3));
         Assert.False(((GameObject)World.Get(bot, "_deadObject")).activeSelf);
+        Assert.Equal(0, World.Get(bot, "_scoreFromLastDeath"));
         Assert.Equal(start.ToString(), bot.transform.position.ToString());
 
         bot.transform.position = new Vector3(3.5f, 0, 3);
@@ -56,6 +58,17 @@ public class HoleTests
         Host.Run(6);
         Assert.Contains(bots, b => b.CurrentScore > 0);
         Assert.All(bots, b => Assert.NotEqual(starts[bots.IndexOf(b)], b.transform.position));
+
+        // A smaller rival hole more than 60 from the centre is prey too: a bot that starts its
+        // search out there, with no building in reach, chases the player's hole and swallows it.
+        var hunter = bots.First(b => b.IsAlive);
+        hunter.gameObject.SetActive(false);
+        World.Grow(hunter, 4);
+        hunter.SetBounds(new Vector3(-100, 0, -100), new Vector3(100, 0, 100));
+        hunter.transform.position = new Vector3(90, 0, 0);
+        World.Player.transform.position = new Vector3(90, 0, 8);
+        hunter.gameObject.SetActive(true);
+        Assert.True(World.RunUntil(() => !World.Player.IsAlive, 3));
     }
 
     [Fact]

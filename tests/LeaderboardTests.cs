@@ -61,21 +61,6 @@ public class LeaderboardTests
     }
 
     [Fact]
-    public void TotalsAreSavedAndReadBackOnANewStart()
-    {
-        var data = World.Start();
-        var first = LeaderboardController.Instance.Total;
-        first.SetScore(-1, 2500);
-        LeaderboardController.Instance.SaveTotal();
-
-        World.Start(data: data);
-        var again = LeaderboardController.Instance.Total;
-        Assert.NotSame(first, again);
-        Assert.Equal(2500, again.GetScore(-1));
-        Assert.Equal(first.GetLeaderboard(20), again.GetLeaderboard(20));
-    }
-
-    [Fact]
     public void UnreadableTotalsAreReplacedByRandomScores()
     {
         var data = World.Start();

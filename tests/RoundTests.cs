@@ -70,6 +70,9 @@ public class RoundTests
         Program.Run("key Left 5");
         Program.Run("key Down 5");
         Assert.Equal(new Vector3(-19, 0, -19).ToString(), hole.transform.position.ToString());
+        Program.Run("key Right 5");
+        Program.Run("key Up 5");
+        Assert.Equal(new Vector3(19, 0, 19).ToString(), hole.transform.position.ToString());
     }
 
     [Fact]

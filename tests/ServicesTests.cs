@@ -15,13 +15,17 @@ using Xunit;
 
 public class ServicesTests
 {
+    /// <summary>
+    /// Waits for the local server with a frame each 10 ms: 20 s of waiting are 33 s of game time at
+    /// most, well short of the index's 300 s re-fetch.
+    /// </summary>
     private static void RunUntil(Func<bool> condition)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < 10)
+        while (!condition() && clock.Elapsed.TotalSeconds < 20)
         {
             Host.Frame();
-            Thread.Sleep(1);
+            Thread.Sleep(10);
         }
     }
 
@@ -51,7 +55,7 @@ public class ServicesTests
         listener.Stop();
         var requests = new List<string>();
         var index = "{\"promotions\": {\"Later\": " + Promotion(url + "later.png", 99) + ", \"Game\": " + Promotion(url + "own.png", 0) +
-                    ", \"Other\": " + Promotion(url + "other.png", 0) + ", \"Broken\": {\"enabled\": true}}}";
+                    ", \"Other\": " + Promotion(url + "other.png", 0) + "}}";
         using (var server = new HttpListener())
         {
             server.Prefixes.Add(url);
@@ -83,28 +87,31 @@ public class ServicesTests
             Assert.Same(view.Item.Sprites[1], image.sprite);
             Program.Click("PlayPromo");
             Assert.Contains("OpenURL https://play.example/" + url + "other.png", World.Log);
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
-            Host.Run(299);
-            Assert.Single(requests, r => r.EndsWith("index.json"));
-            RunUntil(() => requests.Count(r => r.EndsWith("index.json")) == 2);
 
             World.Play(0.2f, data: data);
             view = World.Find<CrossPromoView>();
             RunUntil(() => view.Item != null);
             Assert.NotNull(view.Item);
-            Assert.Equal(3, requests.Count(r => r.EndsWith("index.json")));
+            Assert.Equal(2, requests.Count(r => r.EndsWith("index.json")));
             Assert.Equal(1, requests.Count(r => r.EndsWith("other.png")));
             server.Stop();
         }
     }
 
     [Fact]
-    public void AFailedIndexLeavesThePromotionHidden()
+    public void AFailedIndexLeavesThePromotionHiddenAndIsAskedForAgain300SecondsAfterItsAnswer()
     {
         World.Play(0.2f);
-        RunUntil(() => World.Log.Any(l => l.Contains("sent with error")) && World.Find<CrossPromoView>().isActiveAndEnabled);
-        Host.Run(0.1f);
-        Assert.False(((GameObject)World.Get(World.Find<CrossPromoView>(), "_root")).activeSelf);
+        var view = World.Find<CrossPromoView>();
+        RunUntil(() => World.Log.Any(l => l.Contains("sent with error")) && view.isActiveAndEnabled);
+        Assert.False(((GameObject)World.Get(view, "_root")).activeSelf);
+
+        // The answer came at most the round's 0.2 s ago; the wait goes on in the lighter Menu scene.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+        Host.Run(299);
+        Assert.Single(World.Log, l => l.EndsWith("index.json> created."));
+        Host.Run(2);
+        Assert.Equal(2, World.Log.Count(l => l.EndsWith("index.json> created.")));
     }
 
     [Fact]

@@ -307,7 +307,6 @@ namespace UnityEngine
     {
         internal static double _time;
 
-        public static float time { get { return (float)_time; } }
         public static float deltaTime { get; internal set; } = Host.FrameTime;
         public static float fixedDeltaTime { get { return 0.02f; } }
     }
@@ -357,7 +356,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception

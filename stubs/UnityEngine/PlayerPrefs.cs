@@ -58,10 +58,5 @@ namespace UnityEngine
             Directory.CreateDirectory(Path.GetDirectoryName(_path));
             File.WriteAllText(_path, JsonSerializer.Serialize(values));
         }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
     }
 }

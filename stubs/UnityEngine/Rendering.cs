@@ -12,7 +12,6 @@ namespace UnityEngine
         public Material sharedMaterial
         {
             get { return material; }
-            set { material = value; }
         }
     }
 
@@ -81,11 +80,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture.name };
         }
     }
 
@@ -126,13 +124,6 @@ namespace UnityEngine
     /// </summary>
     public class AndroidJavaProxy
     {
-        public readonly string javaInterface;
-
-        public AndroidJavaProxy(string javaInterface)
-        {
-            this.javaInterface = javaInterface;
-        }
-
         public virtual object Invoke(string methodName, object[] args)
         {
             var method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
