@@ -15,6 +15,7 @@ public class Building
     private List<Cube> _cubes;
     private List<HolableObject> _holableObjects = new List<HolableObject>();
     private HashSet<HolableObject> _capturedObjects = new HashSet<HolableObject>();
+    private IHolableObjectCapture _capture;
     private int _size;
     private BuildingsData _generator;
 
@@ -238,6 +239,7 @@ public class Building
         _capturedObjects.Add(holableObject);
         if (_capturedObjects.Count == 1)
         {
+            _capture = capture;
             foreach (HolableObject ho in _holableObjects)
             {
                 ho.SetIsKinematic(false);
@@ -247,8 +249,9 @@ public class Building
     }
 
     /// <summary>
-    /// When the last captured part leaves, every part returns to kinematic. The reset also runs
-    /// again if the set is already empty.
+    /// When the last captured part leaves, every part returns to kinematic and drops the first
+    /// capture, whichever capture lets go last. The reset also runs again if the set is already
+    /// empty.
     /// </summary>
     public void RemoveCaptured(IHolableObjectCapture capture, HolableObject holableObject)
     {
@@ -258,7 +261,7 @@ public class Building
             foreach (HolableObject ho in _holableObjects)
             {
                 ho.SetIsKinematic(true);
-                ho.RemoveBuildingCapture(capture);
+                ho.RemoveBuildingCapture(_capture);
             }
         }
     }

@@ -21,6 +21,14 @@ public class FloatingText : MonoBehaviour
         _prototype.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Disabling stops the coroutine, so its handle is cleared for AddText to start it again.
+    /// </summary>
+    private void OnDisable()
+    {
+        _currentCoroutine = null;
+    }
+
     public void SetColor(Color color)
     {
         _color = color;

@@ -215,14 +215,15 @@ public class Hole : MonoBehaviour, IHolableObject
 		// Index of the highest reached threshold plus one, doubled while the Size booster is
 		// active. Thresholds {0,10,30} at score 12 give 2, or 4 with the booster.
 		float prognozedSize = (_thresholds.IndexOf(currentNear) + 1) * _sizeMultiplier;
+		float newSize = 2 + (prognozedSize - 1) * 0.5f;
 
 		// Without force the hole only grows; force lets the Size booster ending shrink it back to
 		// the unboosted size.
-		if (prognozedSize > CurrentSize || force)
+		if (newSize > CurrentSize || force)
 		{
 			// Size curve: prognozed 1 gives 2, prognozed 3 gives 3, prognozed 6 gives 4.5; the
 			// tween keeps growth smooth over half a second.
-			SetCurrentSize(2 + (prognozedSize - 1) * 0.5f);
+			SetCurrentSize(newSize);
 		}
 	}
 
@@ -402,6 +403,12 @@ public class Hole : MonoBehaviour, IHolableObject
 			_changeSizeTweener = null;
 		}
 
+		if (_sequence != null)
+		{
+			_sequence.Kill();
+			_sequence = null;
+		}
+
 		_changeBallLayer.ObjectCaptured -= HandleObjectCaptured;
 	}
 
@@ -542,8 +549,8 @@ public class Hole : MonoBehaviour, IHolableObject
 			_holeRoot.gameObject.SetActive(false);
 		}
 
-		// Init runs before _scoreFromLastDeath is reset, so the progress ring still reflects the
-		// score before death.
+		// Init runs before _scoreFromLastDeath is reset, so the progress ring reflects the score
+		// before death until the countdown ends.
 		Init();
 
 		transform.position = _startPosition;
@@ -560,9 +567,10 @@ public class Hole : MonoBehaviour, IHolableObject
 			yield return null;
 		}
 
-		// Score toward size restarts from zero only after the countdown; the size itself is not
-		// reduced here.
+		// Score toward size restarts from zero only after the countdown, and the ring with it; the
+		// size itself is not reduced here.
 		_scoreFromLastDeath = 0;
+		UpdateFillAmount();
 		IsAlive = true;
 		_deadObject.gameObject.SetActive(false);
 		if (_isBot)

@@ -223,7 +223,8 @@ public class HoleCollider : MonoBehaviour, IHolableObjectCapture
     {
         // Drops entries whose objects Unity has destroyed; these compare equal to null.
         _collidedObjects.RemoveAll(o => o == null || o.Equals(null) || o.gameObject == null);
-        if (_collidedObjects.Any(o => o.gameObject == other.gameObject))
+        // A destroyed collider compares equal to null and its game object can no longer be read.
+        if (other != null && _collidedObjects.Any(o => o.gameObject == other.gameObject))
         {
             var holableObject = _collidedObjects.First(o => o.gameObject == other.gameObject);
             if (holableObject.IsCaptured(this))

@@ -16,7 +16,7 @@ namespace UnityEngine.Networking
         public override bool isDone { get { return _task.IsCompleted; } }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : System.IDisposable
     {
         private static readonly HttpClient _client = new HttpClient();
         private readonly string _url;
@@ -40,6 +40,11 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             return new UnityWebRequestAsyncOperation { _task = Send() };
+        }
+
+        public void Dispose()
+        {
+            downloadHandler.data = null;
         }
 
         private async Task Send()

@@ -95,7 +95,7 @@ public class RoundTests
         Assert.All(towers[0], p => Assert.True(p.transform.position.y < 0));
         Assert.Equal("6", ((Text)World.Get(World.Find<GameSceneController>(), "_score")).text);
         Assert.Equal(0.1f, ((Image)World.Get(hole, "_progress")).fillAmount, 3);
-        Assert.Equal(2, hole.CurrentSize);
+        Assert.True(World.RunUntil(() => hole.CurrentSize == 2.5f, 1));
 
         World.Feed(hole, towers[1][0]);
         World.RunUntil(() => towers[1].All(p => p.IsDestroyed), 4);
@@ -104,6 +104,15 @@ public class RoundTests
         Assert.Equal(18, hole.CurrentScore);
         Assert.Equal(3, hole.CurrentSize);
         Assert.Equal(0.2f, ((Image)World.Get(hole, "_progress")).fillAmount, 3);
+        Assert.DoesNotContain(World.Log, l => l.StartsWith("MissingReferenceException"));
+
+        // Turned off and on again while a pop-up waits, the floating text shows the next score.
+        var floating = (FloatingText)World.Get(hole, "_floatingText");
+        floating.AddText(1);
+        floating.gameObject.SetActive(false);
+        floating.gameObject.SetActive(true);
+        floating.AddText(99);
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "+99");
     }
 
     [Fact]
@@ -123,6 +132,14 @@ public class RoundTests
         Assert.All(house, p => Assert.Null(p.GetComponent<Rigidbody>()));
         Assert.All(house, p => Assert.False(p.IsBuildingCaptured()));
         Assert.False(house[0].IsDestroyed);
+
+        // Two holes hold parts, and the one that came second lets go last.
+        var other = Object.FindObjectsOfType<HoleCollider>(true).First(c => c != hole.ChangeBallLayer);
+        house[0].Capture(hole.ChangeBallLayer);
+        house[1].Capture(other);
+        house[0].Free(hole.ChangeBallLayer);
+        house[1].Free(other);
+        Assert.All(house, p => Assert.False(p.IsBuildingCaptured()));
     }
 
     [Fact]

@@ -55,7 +55,7 @@ public class ServicesTests
         listener.Stop();
         var requests = new List<string>();
         var index = "{\"promotions\": {\"Later\": " + Promotion(url + "later.png", 99) + ", \"Game\": " + Promotion(url + "own.png", 0) +
-                    ", \"Other\": " + Promotion(url + "other.png", 0) + "}}";
+                    ", \"Bad\": " + Promotion(url + "bad.png", 0) + ", \"Other\": " + Promotion(url + "other.png", 0) + "}}";
         using (var server = new HttpListener())
         {
             server.Prefixes.Add(url);
@@ -66,7 +66,8 @@ public class ServicesTests
                 {
                     var context = server.GetContext();
                     lock (requests) requests.Add(context.Request.Url.AbsolutePath);
-                    var body = context.Request.Url.AbsolutePath.EndsWith(".png") ? Png(40, 20) : Encoding.UTF8.GetBytes(index);
+                    var body = context.Request.Url.AbsolutePath.EndsWith("bad.png") ? new byte[33] :
+                        context.Request.Url.AbsolutePath.EndsWith(".png") ? Png(40, 20) : Encoding.UTF8.GetBytes(index);
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
@@ -79,7 +80,7 @@ public class ServicesTests
             RunUntil(() => view.Item != null);
 
             Assert.Equal("https://play.example/" + url + "other.png", view.Item.Url);
-            Assert.Equal(new[] { "/Game/android/crosspromo/index.json", "/later.png", "/other.png" }, requests);
+            Assert.Equal(new[] { "/Game/android/crosspromo/index.json", "/later.png", "/bad.png", "/other.png" }, requests);
             Assert.Equal(new[] { "0,10", "20,10", "0,0", "20,0" }, view.Item.Sprites.Select(s => s.rect.x + "," + s.rect.y));
             Assert.Equal(Png(40, 20), File.ReadAllBytes(Path.Combine(data, "texture_cache", "Other_1.png")));
             Assert.Same(view.Item.Sprites[0], image.sprite);
@@ -88,10 +89,11 @@ public class ServicesTests
             Program.Click("PlayPromo");
             Assert.Contains("OpenURL https://play.example/" + url + "other.png", World.Log);
 
+            File.WriteAllBytes(Path.Combine(data, "texture_cache", "Bad_1.png"), new byte[33]);
             World.Play(0.2f, data: data);
             view = World.Find<CrossPromoView>();
             RunUntil(() => view.Item != null);
-            Assert.NotNull(view.Item);
+            Assert.Equal("https://play.example/" + url + "other.png", view.Item.Url);
             Assert.Equal(2, requests.Count(r => r.EndsWith("index.json")));
             Assert.Equal(1, requests.Count(r => r.EndsWith("other.png")));
             server.Stop();

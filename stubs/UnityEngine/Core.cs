@@ -147,9 +147,24 @@ namespace UnityEngine
         Cube = 3
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string type) : base("The " + type + " has been destroyed and can no longer be read.")
+        {
+        }
+    }
+
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        private GameObject _gameObject;
+
+        // Unity's rule: a destroyed component's game object can no longer be read.
+        public GameObject gameObject
+        {
+            get { return _destroyed ? throw new MissingReferenceException(GetType().Name) : _gameObject; }
+            internal set { _gameObject = value; }
+        }
+
         public Transform transform { get { return gameObject.transform; } }
 
         public override string name

@@ -78,7 +78,11 @@ namespace Assets.Modules.CrossPromo
                             // The 1x1 size is a placeholder. LoadImage resizes the texture to the
                             // decoded image.
                             _texture = new Texture2D(1, 1);
-                            _texture.LoadImage(r.Data);
+                            // LoadImage reports bytes it cannot decode by returning false.
+                            if (!_texture.LoadImage(r.Data))
+                            {
+                                throw new FormatException("The image of " + key + " cannot be decoded.");
+                            }
 
                             TextureCache.Instance.Put(key, _texture);
 

@@ -30,9 +30,11 @@ namespace Assets.Modules.CrossPromo
                     if (bytes != null && bytes.Length > 0)
                     {
                         var texture = new Texture2D(1, 1);
-                        texture.LoadImage(bytes);
-
-                        _cache[Path.GetFileNameWithoutExtension(file)] = texture;
+                        // A file that does not decode is left out, so its image is downloaded again.
+                        if (texture.LoadImage(bytes))
+                        {
+                            _cache[Path.GetFileNameWithoutExtension(file)] = texture;
+                        }
                     }
                 }
             }

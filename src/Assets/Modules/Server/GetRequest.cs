@@ -46,6 +46,7 @@ namespace Assets.Modules.Server
                 Debug.Log("Request <" + _url + "> sent with error: " + www.error);
                 OnDone(new RequestResult(false, null));
             }
+            www.Dispose();
         }
 
         protected virtual void OnDone(RequestResult result)
